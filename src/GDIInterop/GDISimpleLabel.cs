@@ -454,12 +454,13 @@ namespace GDIInterop
 			if (Visible)
 			{
 				nint oldFont;
+				int XAdjust = 0;
 				switch (TextAlign)
 				{
 					case ContentAlignment.MiddleCenter:
 					case ContentAlignment.TopCenter:
 			 		case ContentAlignment.BottomCenter:
-						int XAdjust = (size.Width-PreferredWidth)/2;
+						XAdjust = (size.Width-PreferredWidth)/2;
 						break;
 					default:
 						break;
@@ -471,7 +472,7 @@ namespace GDIInterop
 				GDI.SetBkColor(DC,BgColor);
 				// Default DllImport marshalling sends Text as ANSI, and the length counts its
 				// characters.
-				GDI.TextOut(DC,Location.X, Location.Y, Text, Text.Length);
+				GDI.TextOut(DC,Location.X+XAdjust, Location.Y, Text, Text.Length);
 				// Restoring the previous font leaves the caller's DC with its original font
 				// selected.
 				GDI.SelectObject(DC,oldFont);	
