@@ -78,6 +78,7 @@ namespace ScreenSaver
 				  if ( Theta > 1000*2*Math.PI )
 				  {
 				  	Theta = 0;
+				  	OriginalTicks = DateTime.Now.Ticks;
 					}
 					// Because |k| and the sine and cosine never exceed 1, |X| ≤ RX and |Y| ≤ RY,
 					// so Origin plus the offset keeps the item inside the bounds.
