@@ -104,18 +104,17 @@ static void Retake(void *hdc, int held)
 	}
 }
 
-void *CreatePen(int style, int width, int color)
-{
-	int *pen = malloc(sizeof(int));
-	*pen = color;
-	return pen;
-}
-
+/* A pen or a brush is a handle that holds its colour. */
 void *CreateSolidBrush(int color)
 {
 	int *brush = malloc(sizeof(int));
 	*brush = color;
 	return brush;
+}
+
+void *CreatePen(int style, int width, int color)
+{
+	return CreateSolidBrush(color);
 }
 
 void *SelectObject(void *hdc, void *obj)
