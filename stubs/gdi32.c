@@ -104,6 +104,14 @@ static void Retake(void *hdc, int held)
 	}
 }
 
+/* Sets a mode or colour of a DC and returns the one it had. */
+static int Swap(int *field, int value)
+{
+	int old = *field;
+	*field = value;
+	return old;
+}
+
 /* A pen or a brush is a handle that holds its colour. */
 void *CreateSolidBrush(int color)
 {
@@ -127,26 +135,17 @@ void *SelectObject(void *hdc, void *obj)
 
 int SetBkMode(void *hdc, int mode)
 {
-	struct DC *dc = State(hdc);
-	int old = dc->bkMode;
-	dc->bkMode = mode;
-	return old;
+	return Swap(&State(hdc)->bkMode, mode);
 }
 
 int SetTextColor(void *hdc, int color)
 {
-	struct DC *dc = State(hdc);
-	int old = dc->textColor;
-	dc->textColor = color;
-	return old;
+	return Swap(&State(hdc)->textColor, color);
 }
 
 int SetBkColor(void *hdc, int color)
 {
-	struct DC *dc = State(hdc);
-	int old = dc->bkColor;
-	dc->bkColor = color;
-	return old;
+	return Swap(&State(hdc)->bkColor, color);
 }
 
 int GetTextExtentPoint32(void *hdc, const char *text, int length, int *size)
