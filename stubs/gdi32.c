@@ -5,6 +5,7 @@
  * Font's HFONT is the GDI+ font (Font.ToHfont). Build: gcc -shared -fPIC -o libGdi32.so gdi32.c -l:libgdiplus.so.0
  */
 #include <math.h>
+#include <pthread.h>
 #include <stdlib.h>
 
 typedef struct
@@ -112,12 +113,48 @@ static int Swap(int *field, int value)
 	return old;
 }
 
-/* A pen or a brush is a handle that holds its colour. */
+/*
+ * A pen or a brush is a handle that holds its colour. The ones made are kept in a list, so that
+ * DeleteObject frees those alone: a font is the GDI+ font of its Font, which frees it. A label's
+ * finalizer deletes too, so the list is locked.
+ */
+struct Brush
+{
+	struct Brush *next;
+	int color;
+};
+
+static struct Brush *brushes;
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+
 void *CreateSolidBrush(int color)
 {
-	int *brush = malloc(sizeof(int));
-	*brush = color;
+	struct Brush *brush = malloc(sizeof(struct Brush));
+	brush->color = color;
+	pthread_mutex_lock(&lock);
+	brush->next = brushes;
+	brushes = brush;
+	pthread_mutex_unlock(&lock);
 	return brush;
+}
+
+int DeleteObject(void *obj)
+{
+	struct Brush **at = &brushes;
+	struct Brush *found;
+	pthread_mutex_lock(&lock);
+	while (*at != NULL && *at != obj)
+	{
+		at = &(*at)->next;
+	}
+	found = *at;
+	if (found != NULL)
+	{
+		*at = found->next;
+		free(found);
+	}
+	pthread_mutex_unlock(&lock);
+	return found != NULL;
 }
 
 void *CreatePen(int style, int width, int color)

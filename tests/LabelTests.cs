@@ -1,6 +1,7 @@
 namespace ScreenSaver.Tests
 {
 	using System.Drawing;
+	using System.Reflection;
 	using System.Windows.Forms;
 	using GDIInterop;
 	using Xunit;
@@ -54,6 +55,28 @@ namespace ScreenSaver.Tests
 				label.Width = label.PreferredWidth+100;
 				label.TextAlign = ContentAlignment.MiddleCenter;
 				Assert.Equal(left+50, Drawn(label).Left);
+			}
+		}
+		
+		private static nint Handle(SimpleGDILabel label, string name)
+		{
+			return (nint)typeof(SimpleGDILabel).GetField(name, BindingFlags.NonPublic|BindingFlags.Instance).GetValue(label);
+		}
+		
+		// The new handles may take the old ones' values, so they are deleted first.
+		[Fact]
+		public void NewBackColorDeletesTheOldPenAndBrush()
+		{
+			using (Form form = new Form())
+			{
+				SimpleGDILabel label = new SimpleGDILabel(form);
+				nint pen = Handle(label, "hPen");
+				nint brush = Handle(label, "hBrush");
+				label.BackColor = Color.White;
+				Assert.True(GDI.DeleteObject(Handle(label, "hPen")));
+				Assert.True(GDI.DeleteObject(Handle(label, "hBrush")));
+				Assert.False(GDI.DeleteObject(pen));
+				Assert.False(GDI.DeleteObject(brush));
 			}
 		}
 		

@@ -303,6 +303,7 @@ namespace GDIInterop
 				// Scales the offset by font height. For example, offset 30 with an 18 px font
 				// gives 30*18/400 = 1.35, truncated to 1.
 				PixelOffset = (int)(offset*font.GetHeight()/400f);
+				GDI.DeleteObject(hfnt);
 				hfnt = font.ToHfont();
 			}
 		}
@@ -421,6 +422,12 @@ namespace GDIInterop
 		 	Graphics = form.CreateGraphics(); 
 		 	Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 		}
+		~SimpleGDILabel()
+		{
+			GDI.DeleteObject(hfnt);
+			GDI.DeleteObject(hPen);
+			GDI.DeleteObject(hBrush);
+		}
 		public System.Drawing.Color BackColor
 		{
 		    get
@@ -431,7 +438,9 @@ namespace GDIInterop
 			{
 		   		backColor = value;
 		   		BgColor = GDI.FromColor(backColor);
-				// Every assignment of BackColor creates a new pen and brush from the colour.
+				// Every assignment of BackColor replaces the pen and brush with new ones from the colour.
+				GDI.DeleteObject(hPen);
+				GDI.DeleteObject(hBrush);
 				hPen = GDI.CreatePen((int)PenStyle.Solid,1,GDI.FromColor(backColor));
 				hBrush = GDI.CreateSolidBrush(GDI.FromColor(backColor));
 			}
