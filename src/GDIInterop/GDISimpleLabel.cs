@@ -226,7 +226,7 @@ namespace GDIInterop
 		{
 			// Builds a COLORREF 0x00BBGGRR with red in the low byte. For example, RGB(255,128,0) =
 			// 255 + 256*128 = 33023 = 0x0080FF.
-			return R + (255+1)*(G + (255+1)*B);
+			return R + 256*(G + 256*B);
 		}
 
 		public static int FromColor(Color color)
