@@ -14,8 +14,8 @@ namespace ScreenSaver
 		private long OriginalTicks;
 		private long LastTicks;
 		private MotionType Motion;
-		private int TheWidth;
-		private int TheHeight;
+		private int MoverWidth;
+		private int MoverHeight;
 		private int Width;
 		private int Height;
 		private Point NewLocation;
@@ -38,8 +38,8 @@ namespace ScreenSaver
 			MoveY = 1;
 			NewLocation = Start;
 			Motion = motion;
-			TheWidth = MoverSize.Width;
-			TheHeight = MoverSize.Height;
+			MoverWidth = MoverSize.Width;
+			MoverHeight = MoverSize.Height;
 			Width = ScreenSaver.GetBounds().Width;
 			Height = ScreenSaver.GetBounds().Height;
 			random = new Random();
@@ -51,9 +51,9 @@ namespace ScreenSaver
 		    // Ticks are 100 ns each. With Boost 10, CyclesPerSecond is 1.0 and ThetaScale is
 		    // 2π/1e8 per tick, so Theta gains one full turn every 1e8 ticks, which is 10 seconds.
 		    ThetaScale =  2*Math.PI*CyclesPerSecond/TickFactor;
-	    Origin = new Point( ( Width - TheWidth )/2 , ( Height - TheHeight )/2 );
-			RX = (Width-TheWidth)/2;
-			RY = (Height-TheHeight)/2;
+	    Origin = new Point( ( Width - MoverWidth )/2 , ( Height - MoverHeight )/2 );
+			RX = (Width-MoverWidth)/2;
+			RY = (Height-MoverHeight)/2;
 			Count = 0;
 
 		}
@@ -96,8 +96,8 @@ namespace ScreenSaver
 					{
 					NewLocation = new 
 						Point(
-						random.Next(0,Width-TheWidth),
-						random.Next(0,Height-TheHeight));
+						random.Next(0,Width-MoverWidth),
+						random.Next(0,Height-MoverHeight));
 					Count = 0;
 					}
 					break;
@@ -112,7 +112,7 @@ namespace ScreenSaver
 		{
 			// Only the first edge that is crossed is handled on each call. The new speed is 1 or
 			// 2, with its sign pointing back inside.
-			if (NewLocation.X + TheWidth> Width)
+			if (NewLocation.X + MoverWidth> Width)
 			{
 				MoveX = -random.Next(1,3);
 			}
@@ -120,7 +120,7 @@ namespace ScreenSaver
 			{
 				MoveX = random.Next(1,3);
 			}
-			else if (NewLocation.Y + TheHeight > Height)
+			else if (NewLocation.Y + MoverHeight > Height)
 			{
 				MoveY = -random.Next(1,3);
 			}
