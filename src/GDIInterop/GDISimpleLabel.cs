@@ -334,10 +334,10 @@ namespace GDIInterop
 		{
 			get
 			{
-				int offset = 0;
+				int shadowOffset = 0;
 				if ( DropShadow )
 				{
-				   	offset = PixelOffset;
+				   	shadowOffset = PixelOffset;
 				}
 				GDISize textSize = new GDISize();
 				nint hdc = Graphics.GetHdc();
@@ -349,7 +349,7 @@ namespace GDIInterop
 				GDI.SelectObject(hdc,old);
 				Graphics.ReleaseHdc(hdc);
 				// The shadow offset applies only when DropShadow is set.
-				return textSize.Height+offset+1;
+				return textSize.Height+shadowOffset+1;
 			}
 		}
 		public int PreferredWidth
@@ -358,10 +358,10 @@ namespace GDIInterop
 			{
 				if (Graphics != null)
 				{
-					int offset = 0;
+					int shadowOffset = 0;
 					if ( DropShadow )
 					{
-						offset = PixelOffset;
+						shadowOffset = PixelOffset;
 					}
 					GDISize textSize = new GDISize();
 					nint hdc = Graphics.GetHdc();
@@ -369,7 +369,7 @@ namespace GDIInterop
 					GDI.GetTextExtentPoint32(hdc,Text,Text.Length,ref textSize);
 					GDI.SelectObject(hdc,old);
 					Graphics.ReleaseHdc(hdc);
-					return textSize.Width+offset+1;
+					return textSize.Width+shadowOffset+1;
 				}
 				else
 				{
